@@ -2500,8 +2500,6 @@ public void cribbageMain(gameProc command, int theTime) {
          break;
       }
       case 2                                 : {
-         for ( i = 0; i < 52; i++ )
-            theCards.cardsSetCardHilite(false, (byte)i);
          if ( cribbageMyStrPicMsg != null ) {
             cribbageMyStrPicMsg.dispose();
             cribbageMyStrPicMsg = null;
