@@ -18,7 +18,6 @@ internal class cardTable : Form {
 private const int CARD_TABLE_TICK_MS          = 33;
 private const int CARD_TABLE_AUTO_MOVE        = -8888;
 
-private appStrings      cardTableStrings;
 private cards           cardTableCards;
 private render          cardTableRender;
 private cribbage        cardTableGame;
@@ -32,25 +31,28 @@ private bool            cardTableSplash               = true;
 
 [STAThread]
 public static void Main() {
+   appStrings strings = new appStrings();
+   cards cardsEngine  = new cards();
    Application.Run(new cardTable(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                                              "cribbage", "cribbage.sav")));
+                                              "cribbage", "cribbage.sav"),
+                                 cardsEngine, new render(), new cribbage(strings, cardsEngine)));
 }
 
 /// <summary>
-/// Restores the game saved at savePath, else deals a new one.
+/// Shows the game that plays on cardsEngine; restores the one saved at savePath, else deals a
+/// new one.
 /// </summary>
-public cardTable(string savePath) {
+public cardTable(string savePath, cards cardsEngine, render renderEngine, cribbage game) {
    cardTableSavePath  = savePath;
-   cardTableStrings   = new appStrings();
-   cardTableCards     = new cards();
-   cardTableRender    = new render();
-   cardTableGame      = new cribbage(cardTableStrings, cardTableCards);
-   cardTableEasyItem  = new MenuItem("&Easy", cardTableEasyClick);
+   cardTableCards     = cardsEngine;
+   cardTableRender    = renderEngine;
+   cardTableGame      = game;
+   cardTableEasyItem  = new MenuItem("&Easy", (sender, e) => cardTableEasy());
    Menu               = new MainMenu(new MenuItem[] { new MenuItem("&Game", new MenuItem[] {
       new MenuItem("&New game", (sender, e) => cardTableNewGame(0)),
       new MenuItem("&Short game", (sender, e) => cardTableNewGame(1)),
       new MenuItem("&Undo", (sender, e) => cardTableUndo()),
-      new MenuItem("&Auto move", (sender, e) => cardTableClick(CARD_TABLE_AUTO_MOVE, CARD_TABLE_AUTO_MOVE, 0)),
+      new MenuItem("&Auto move", (sender, e) => cardTablePress(CARD_TABLE_AUTO_MOVE, CARD_TABLE_AUTO_MOVE, 0)),
       cardTableEasyItem,
       new MenuItem("E&xit", (sender, e) => Close()) }) });
    Text               = "Cribbage";
@@ -115,7 +117,7 @@ internal void cardTableNewGame(int variation) {
    Invalidate();
 }
 
-private void cardTableEasyClick(object sender, EventArgs e) {
+internal void cardTableEasy() {
    cardTableEasyItem.Checked = !cardTableEasyItem.Checked;
    cardTableSendEasy();
 }
@@ -138,8 +140,7 @@ internal void cardTableUndo() {
 }
 
 /// <summary>
-/// A press at a window pixel, or the auto move at -8888, -8888. The first press only ends the
-/// splash. A refused card's alert is shown to the player.
+/// A press at a window pixel; the first one only ends the splash.
 /// </summary>
 internal void cardTableClick(int x, int y, byte modifier) {
    if ( cardTableSplash ) {
@@ -147,8 +148,16 @@ internal void cardTableClick(int x, int y, byte modifier) {
       Invalidate();
       return;
    }
-   if ( cardTableGame.cribbage2DClick(x, y, 0) )
-      return;
+   if ( cardTableGame.cribbage2DClick(x, y, 0) == false )
+      cardTablePress(x, y, modifier);
+}
+
+/// <summary>
+/// The game's click at a window pixel, or its auto move at -8888, -8888. A refused card's alert
+/// is shown to the player.
+/// </summary>
+internal void cardTablePress(int x, int y, byte modifier) {
+   cardTableSplash    = false;
    gameProc command   = cardTableCommand(8);
    command.x          = x;
    command.y          = y;
@@ -167,10 +176,22 @@ protected override void OnMouseDown(MouseEventArgs e) {
 
 protected override void OnMouseMove(MouseEventArgs e) {
    base.OnMouseMove(e);
+   cardTableDrag(e.X, e.Y);
+}
+
+protected override void OnMouseUp(MouseEventArgs e) {
+   base.OnMouseUp(e);
+   cardTableDrop(e.X, e.Y);
+}
+
+/// <summary>
+/// Cards that the game started to drag follow the pointer.
+/// </summary>
+internal void cardTableDrag(int x, int y) {
    if ( cardTableCards.cardsGetDragCards() == null )
       return;
-   cardTableGame.cribbage2DClick(e.X, e.Y, 1);
-   cardTableCards.cardsDragCards(e.X, e.Y);
+   cardTableGame.cribbage2DClick(x, y, 1);
+   cardTableCards.cardsDragCards(x, y);
    Invalidate();
 }
 
@@ -178,15 +199,14 @@ protected override void OnMouseMove(MouseEventArgs e) {
 /// Ends a drag: the game says whether the cards may move and where they land, and they are laid
 /// there.
 /// </summary>
-protected override void OnMouseUp(MouseEventArgs e) {
-   base.OnMouseUp(e);
+internal void cardTableDrop(int x, int y) {
    byte[] list        = cardTableCards.cardsGetDragCards();
    if ( list == null )
       return;
-   cardTableGame.cribbage2DClick(e.X, e.Y, 2);
+   cardTableGame.cribbage2DClick(x, y, 2);
    gameProc command   = cardTableCommand(8);
-   command.x          = e.X;
-   command.y          = e.Y;
+   command.x          = x;
+   command.y          = y;
    command.clickUp    = true;
    cardTableRun(command);
    gameProc canMove   = cardTableCommand(5);
