@@ -1179,7 +1179,7 @@ private void cribbageDoUndo(int data1, int data2) {
    cribbageDealerScore           = data2 & 0x007f;
 
    // Who played each waste card is not in the packed data; it is rebuilt from where the cards lie.
-   // Cards placed by a player click sit at y 126 and the computer's at the waste row's 125, so a y
+   // The player's cards, clicked or auto-moved, sit at y 126 and the computer's at 125, so a y
    // above the row's marks the player. The walk starts at the bottom card so slot i matches play
    // order.
    for ( i = 0; i < 8; i++ )
@@ -1838,7 +1838,7 @@ private void cribbageHaveDealerPlayCard() {
    else
       cribbageGetWastePos(tempLoc);
    int movePosX             = tempLoc[0];
-   int movePosY             = CRIBBAGE_WASTE_Y;
+   int movePosY             = cribbageDoingAutoMove ? CRIBBAGE_WASTE_Y + 1 : CRIBBAGE_WASTE_Y;
    if ( cribbageDoingAutoMove == true ) {
       if ( cribbageCardIndex != 0 && cribbageCardOwner[cribbageCardIndex-1] == true )
          theCards.cardsMakeUndo(999, 999);
