@@ -10,8 +10,9 @@ using solitaire.games;
 namespace solitaire {
 
 /// <summary>
-/// The program's window. It creates the strings, the card engine, the render and the cribbage
-/// game, ticks the game, draws it, and hands it the player's clicks, drags and menu commands.
+/// The program's window. Main creates the strings, the card engine, the render and the cribbage
+/// game; the window ticks the game, draws it, and hands it the player's clicks, drags and menu
+/// commands.
 /// </summary>
 internal class cardTable : Form {
 
@@ -58,7 +59,6 @@ public cardTable(string savePath, cards cardsEngine, render renderEngine, cribba
    Text               = "Cribbage";
    DoubleBuffered     = true;
    ClientSize         = new Size(800, 540);
-   cardTableResize();
    if ( File.Exists(cardTableSavePath) ) {
       using ( FileStream file = File.OpenRead(cardTableSavePath) ) {
          gameProc command  = cardTableCommand(11);
