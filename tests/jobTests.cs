@@ -213,18 +213,6 @@ public void undoTakesBackThePlayersCardWithTheComputersAnswer() {
    Assert.Equal(fiveOfSpades, topWaste(table));
 }
 
-private static int countColour(Bitmap bitmap, int left, int top, int right, int bottom, Color colour) {
-   int count          = 0;
-   for ( int x = left; x < right; x++ ) {
-      for ( int y = top; y < bottom; y++ ) {
-         Color pixel  = bitmap.GetPixel(x, y);
-         if ( System.Math.Abs(pixel.R - colour.R) + System.Math.Abs(pixel.G - colour.G) + System.Math.Abs(pixel.B - colour.B) < 60 )
-            count++;
-      }
-   }
-   return count;
-}
-
 private static void draw(testTable table, int width, int height) {
    table.surface.renderSetSize(width, height);
    table.engine.cardsSetWindowSize(width, height);
@@ -240,13 +228,13 @@ public void drawingShowsTheTableTheScoresAndTheRunningCountWithFontsThatFollowTh
    draw(table, 800, 540);
    Bitmap bitmap      = table.surface.renderBitmap;
    Color green        = Color.FromArgb(0, 223, 0);
-   int small          = countColour(bitmap, 0, 0, 400, 50, green);
+   int small          = testTable.countColour(bitmap, 0, 0, 400, 50, green);
    Assert.True(small > 50);
-   Assert.True(countColour(bitmap, 0, 490, 400, 540, green) > 50);
-   Assert.True(countColour(bitmap, 300, 230, 600, 320, Color.White) > 50);
-   Assert.True(countColour(bitmap, 30, 340, 130, 480, Color.White) > 1000);
+   Assert.True(testTable.countColour(bitmap, 0, 490, 400, 540, green) > 50);
+   Assert.True(testTable.countColour(bitmap, 300, 230, 600, 320, Color.White) > 50);
+   Assert.True(testTable.countColour(bitmap, 30, 340, 130, 480, Color.White) > 1000);
    draw(table, 1200, 900);
-   Assert.True(countColour(table.surface.renderBitmap, 0, 0, 600, 80, green) > small * 3 / 2);
+   Assert.True(testTable.countColour(table.surface.renderBitmap, 0, 0, 600, 80, green) > small * 3 / 2);
 }
 
 [Fact]

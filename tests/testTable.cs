@@ -1,3 +1,5 @@
+using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using tools.common;
@@ -100,6 +102,21 @@ public byte at(int x, int y) {
          top          = engine.cardsDeckToCardIndex(deck);
    }
    return top;
+}
+
+/// <summary>
+/// The pixels of a rectangle of the bitmap that are near the colour.
+/// </summary>
+public static int countColour(Bitmap bitmap, int left, int top, int right, int bottom, Color colour) {
+   int count          = 0;
+   for ( int x = left; x < right; x++ ) {
+      for ( int y = top; y < bottom; y++ ) {
+         Color pixel  = bitmap.GetPixel(x, y);
+         if ( Math.Abs(pixel.R - colour.R) + Math.Abs(pixel.G - colour.G) + Math.Abs(pixel.B - colour.B) < 60 )
+            count++;
+      }
+   }
+   return count;
 }
 
 public T field<T>(string name) {

@@ -18,15 +18,7 @@ private static cardTable open(testTable table, string path) {
 }
 
 private static int greenPixels(Bitmap bitmap) {
-   int count          = 0;
-   for ( int x = 0; x < 300; x++ ) {
-      for ( int y = 0; y < 40; y++ ) {
-         Color pixel  = bitmap.GetPixel(x, y);
-         if ( pixel.G > 180 && pixel.R < 60 && pixel.B < 60 )
-            count++;
-      }
-   }
-   return count;
+   return testTable.countColour(bitmap, 0, 0, 300, 40, Color.FromArgb(0, 223, 0));
 }
 
 [Fact]
