@@ -200,13 +200,7 @@ public void undoTakesBackThePlayersCardWithTheComputersAnswer() {
    table.click(fiveOfSpades);
    table.tick(46);
    Assert.NotEqual(fiveOfSpades, topWaste(table));
-   int[] userData     = new int[2];
-   Assert.True(table.engine.cardsUndo(userData));
-   gameProc undo      = new gameProc();
-   undo.action        = 9;
-   undo.userData1     = userData[0];
-   undo.userData2     = userData[1];
-   table.send(undo);
+   Assert.True(table.undo());
    Assert.Equal(lead, topWaste(table));
    Assert.Equal(2, table.tick().curScore);
    table.click(fiveOfSpades);

@@ -99,13 +99,7 @@ public void undoKeepsWhoPlayedEachCardAlsoForAnAutoMove() {
    table.tick(92);
    table.clickAt(-8888, -8888);
    table.tick(46);
-   int[] userData     = new int[2];
-   Assert.True(table.engine.cardsUndo(userData));
-   gameProc undo      = new gameProc();
-   undo.action        = 9;
-   undo.userData1     = userData[0];
-   undo.userData2     = userData[1];
-   table.send(undo);
+   Assert.True(table.undo());
    Assert.Equal(new[] { false, true }, new[] { table.field<bool[]>("cribbageCardOwner")[0], table.field<bool[]>("cribbageCardOwner")[1] });
 }
 }

@@ -85,6 +85,22 @@ public int[] pixel(byte cardIndex) {
    return xy;
 }
 
+/// <summary>
+/// The undo of the program: the engine goes back a step and hands the game its values. False when
+/// there was nothing to go back to.
+/// </summary>
+public bool undo() {
+   int[] userData     = new int[2];
+   if ( engine.cardsUndo(userData) == false )
+      return false;
+   gameProc command   = new gameProc();
+   command.action     = 9;
+   command.userData1  = userData[0];
+   command.userData2  = userData[1];
+   send(command);
+   return true;
+}
+
 public int[] where(byte cardIndex) {
    int[] xy           = new int[3];
    engine.cardsGetCardPosition(xy, cardIndex, 0);
