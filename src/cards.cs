@@ -30,6 +30,11 @@ private const int CARDS_PEG_HOLES             = 40;
 
 private static readonly string[] cardsRankText = { "", "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
 private static readonly string[] cardsSuitText = { "\u2663", "\u2666", "\u2665", "\u2660" };
+/// <summary>
+/// Made once, in board units: the board's scale turns them to the window's size.
+/// </summary>
+private static readonly Font cardsCornerFont  = new Font(FontFamily.GenericSansSerif, 13, FontStyle.Bold, GraphicsUnit.Pixel);
+private static readonly Font cardsCentreFont  = new Font(FontFamily.GenericSansSerif, 30, FontStyle.Regular, GraphicsUnit.Pixel);
 
 private int[]           cardsX                        = new int[CARDS_NUM];
 private int[]           cardsY                        = new int[CARDS_NUM];
@@ -531,12 +536,10 @@ private void cardsDrawCard(Graphics gl, byte card, float x, float y) {
       if ( cardsFaceUp[card] ) {
          byte suit   = cardsIndexToSuit(card);
          Color color = suit == 1 || suit == 2 ? Color.FromArgb(200, 0, 0) : Color.Black;
-         using ( SolidBrush brush = new SolidBrush(color) )
-         using ( Font font = new Font(FontFamily.GenericSansSerif, 13, FontStyle.Bold, GraphicsUnit.Pixel) )
-         using ( Font big = new Font(FontFamily.GenericSansSerif, 30, FontStyle.Regular, GraphicsUnit.Pixel) ) {
-            gl.DrawString(cardsRankText[cardsIndexToRank(card)], font, brush, x + 1, y + 2);
-            gl.DrawString(cardsSuitText[suit], font, brush, x + 2, y + 17);
-            gl.DrawString(cardsSuitText[suit], big, brush, x + 22, y + 30);
+         using ( SolidBrush brush = new SolidBrush(color) ) {
+            gl.DrawString(cardsRankText[cardsIndexToRank(card)], cardsCornerFont, brush, x + 1, y + 2);
+            gl.DrawString(cardsSuitText[suit], cardsCornerFont, brush, x + 2, y + 17);
+            gl.DrawString(cardsSuitText[suit], cardsCentreFont, brush, x + 22, y + 30);
          }
       }
       else {
