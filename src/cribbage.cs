@@ -1908,6 +1908,10 @@ private void cribbageBeginPlay() {
             score                 = cribbageAddHandScore(cardIndexes, true, 0);
          else
             score                 = cribbageAddHandScore(cardIndexes, false, 0);
+         // A column the player has already tossed from by click is empty (127); a keep holding it
+         // is no keep, so an auto move tosses only the card still owed.
+         if ( System.Array.IndexOf(cardIndexes, (byte)127, 0, 4) >= 0 )
+            score                 = -1;
          if ( score > bestScore ) {
             bestScore      = score;
             bestCut        = (byte)i;
@@ -1926,7 +1930,7 @@ private void cribbageBeginPlay() {
    cribbageGetCribPos(loc);
    int loc1          = loc[0];
    int loc2          = loc[1];
-   if ( theCards.cardsGetCardFaceDir(bestCut) == true ) {
+   if ( theCards.cardsGetCardFaceDir(bestCut) == true || theCards.cardsGetCardFaceDir(bestCut2) == true ) {
       theCards.cardsSetCardPosition(0, loc1, loc2, bestCut, 6);
       theCards.cardsSetCardPosition(0, loc1, loc2, bestCut2, 6);
    }

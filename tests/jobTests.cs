@@ -181,6 +181,16 @@ public void autoMoveTossesPlaysStepsTheCountAndStartsAgainAfterAWin() {
    Assert.NotEqual(lead, topWaste(table));
    Assert.Equal(testTable.WASTE_Y, table.where(lead)[1]);
 
+   table              = new testTable();
+   table.newGame(0);
+   table.stackDeal(computerSix, playerSix, testTable.card(11, 2));
+   table.tick(2);
+   table.click(playerSix[2]);
+   Assert.True(System.Threading.Tasks.Task.Run(() => autoMove(table)).Wait(10000));
+   Assert.Equal(4, countAt(table, testTable.STOCK_X, 225, false));
+   for ( int column = 0; column < 6; column++ )
+      Assert.Equal(column < 4 ? 1 : 0, countAt(table, 72 * column, 225, true));
+
    table.layTable(new byte[0], new byte[0], new byte[0], new bool[0], testTable.card(1, 2), new byte[0]);
    table.restore(30, 40, new bool[0], 0, 0, 1, true, false);
    autoMove(table);
