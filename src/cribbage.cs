@@ -56,9 +56,7 @@ private const int PIC_RESET                   = 7;
 private const int PIC_DRAW                    = 8;
 
 /// <summary>
-/// These constants serve as string indexes and label values. Several are also used as plain
-/// numbers: ranks (10, 11, 13), the 15 of a fifteen, font sizes and undo bit shifts. Renumbering
-/// them changes that arithmetic.
+/// These constants serve as string indexes and label values.
 /// </summary>
 private const int SCORE_15                    = 0;
 private const int SCORE_2_OF_A_KIND           = 1;
@@ -449,8 +447,7 @@ private string cribbageGetString(int index) {
 /// <summary>
 /// The running count of the current pegging sequence. It sums from the top waste card downwards and
 /// stops at the first highlighted card, because cribbageEnd31 highlights every card of a finished
-/// count. Ranks 11-13 count 10, with the SCORE_* constants standing in as numbers. Example: 7, K, 4
-/// since the last reset gives 21.
+/// count. Ranks 11-13 count 10. Example: 7, K, 4 since the last reset gives 21.
 /// </summary>
 private byte cribbageGetWasteScore() {
    byte index, count, value;
@@ -460,8 +457,8 @@ private byte cribbageGetWasteScore() {
       index            = 127;
    while ( index != 127 ) {
       value            = theCards.cardsIndexToRank(index);
-      if ( value >= SCORE_FLUSH_5 && value <= SCORE_JACK_STARTER_SUIT )
-         value         = SCORE_FLUSH_4;
+      if ( value >= 11 && value <= 13 )
+         value         = 10;
       count           += value;
       index            = cribbageGetCardBelow(index);
       if ( index != 127 && theCards.cardsGetCardHilite(index) == true )
@@ -601,14 +598,13 @@ private void cribbageDrawScoreBreakdown(bool update) {
    py = cribbageBreakdownY;
    
    int fontSize;
-   // Width is bounds[3] - bounds[1] and height bounds[2] - bounds[0]. SCORE_DEALER_HAND and
-   // SCORE_DEALER_CRIB_HAND stand here for font sizes 18 and 20.
+   // Width is bounds[3] - bounds[1] and height bounds[2] - bounds[0].
    if ( cribbage2DBounds[3] - cribbage2DBounds[1] <= 480 || cribbage2DBounds[2] - cribbage2DBounds[0] <= 320 )
       fontSize           = 14;
    else if ( cribbage2DBounds[3] - cribbage2DBounds[1] <  600 || cribbage2DBounds[2] - cribbage2DBounds[0] <  400 )
-      fontSize           = SCORE_DEALER_HAND;
+      fontSize           = 18;
    else if ( cribbage2DBounds[3] - cribbage2DBounds[1] <  800 || cribbage2DBounds[2] - cribbage2DBounds[0] <  600 )
-      fontSize           = SCORE_DEALER_CRIB_HAND;
+      fontSize           = 20;
    else if ( cribbage2DBounds[3] - cribbage2DBounds[1] < 1024 || cribbage2DBounds[2] - cribbage2DBounds[0] <  768 )
       fontSize           = 22;
    else
@@ -844,7 +840,7 @@ private void cribbageDrawWasteScore(bool update) {
    int fontSize;
    bool easternStyle;
    if ( cribbage2DBounds[3] - cribbage2DBounds[1] <= 480 || cribbage2DBounds[2] - cribbage2DBounds[0] <= 320 ) {
-      fontSize          = SCORE_DEALER_CRIB_HAND;
+      fontSize          = 20;
       easternStyle      = false;
    }
    else if ( cribbage2DBounds[3] - cribbage2DBounds[1] <  600 || cribbage2DBounds[2] - cribbage2DBounds[0] <  400 ) {
@@ -1112,28 +1108,25 @@ private void cribbageMakeUndo() {
    userData1              |= ( cribbageScoreBreakdownOn << 22 );
    if ( cribbagePlayersDeal == true ) userData1 |= 0x00200000;
    if ( cribbagePlayersTurn == true ) userData1 |= 0x00100000;
-   // Labels are stored plus 2 so the -2 and -1 markers pack as 0 and 1. The shift counts here are
-   // SCORE_LAST_CARD (15) and SCORE_FLUSH_4 (10) used as plain numbers, so renumbering those
-   // constants moves these fields.
-   userData1              |= ( ( cribbageLastScorePlayer1 + 2 ) << SCORE_LAST_CARD );
-   userData1              |= ( ( cribbageLastScorePlayer2 + 2 ) << SCORE_FLUSH_4 );
+   // Labels are stored plus 2 so the -2 and -1 markers pack as 0 and 1.
+   userData1              |= ( ( cribbageLastScorePlayer1 + 2 ) << 15 );
+   userData1              |= ( ( cribbageLastScorePlayer2 + 2 ) << 10 );
    userData1              |= ( ( cribbageLastScoreDealer1 + 2 ) << 5 );
    userData1              |= ( cribbageLastScoreDealer2 + 2 );
    
    // userData2 layout: fifteens at 27-30, pairs 25-26, three and four of a kind at 24 and 23, runs
    // of three 20-22 and runs of four 18-19. Single bits follow for run of five (17), four flush
-   // (16), five flush (15) and jack (14). The shifts are SCORE_* constants used as numbers, and
-   // each count must fit the width cribbageDoUndo masks to.
+   // (16), five flush (15) and jack (14). Each count must fit the width cribbageDoUndo masks to.
    userData2              |= ( num15 << 27 );
    userData2              |= ( num2Kind << 25 );
    userData2              |= ( num3Kind << 24 );
    userData2              |= ( num4Kind << 23 );
-   userData2              |= ( numSeq3 << SCORE_DEALER_CRIB_HAND );
-   userData2              |= ( numSeq4 << SCORE_DEALER_HAND );
-   userData2              |= ( numSeq5 << SCORE_PLAYER_HAND );
-   userData2              |= ( numFlush4 << SCORE_TOTAL );
-   userData2              |= ( numFlush5 << SCORE_LAST_CARD );
-   userData2              |= ( numJackMatch << SCORE_31 );
+   userData2              |= ( numSeq3 << 20 );
+   userData2              |= ( numSeq4 << 18 );
+   userData2              |= ( numSeq5 << 17 );
+   userData2              |= ( numFlush4 << 16 );
+   userData2              |= ( numFlush5 << 15 );
+   userData2              |= ( numJackMatch << 14 );
    // Each score gets seven bits (7-13 and 0-6). The clamp to 121 above keeps it under 128, so it
    // stays inside its field.
    userData2              |= ( cribbageScore << 7 );
@@ -1160,8 +1153,8 @@ private void cribbageDoUndo(int data1, int data2) {
       cribbagePlayersTurn        = true;
    else
       cribbagePlayersTurn        = false;
-   cribbageLastScorePlayer1      = ( ( data1 >> SCORE_LAST_CARD ) & 0x1f ) - 2;
-   cribbageLastScorePlayer2      = ( ( data1 >> SCORE_FLUSH_4 ) & 0x1f ) - 2;
+   cribbageLastScorePlayer1      = ( ( data1 >> 15 ) & 0x1f ) - 2;
+   cribbageLastScorePlayer2      = ( ( data1 >> 10 ) & 0x1f ) - 2;
    cribbageLastScoreDealer1      = ( ( data1 >> 5 ) & 0x1f ) - 2;
    cribbageLastScoreDealer2      = ( data1 & 0x1f ) - 2;
    
@@ -1169,12 +1162,12 @@ private void cribbageDoUndo(int data1, int data2) {
    num2Kind                      = (byte)( ( data2 >> 25 ) & 0x03 );
    num3Kind                      = (byte)( ( data2 >> 24 ) & 0x01 );
    num4Kind                      = (byte)( ( data2 >> 23 ) & 0x01 );
-   numSeq3                       = (byte)( ( data2 >> SCORE_DEALER_CRIB_HAND ) & 0x07 );
-   numSeq4                       = (byte)( ( data2 >> SCORE_DEALER_HAND ) & 0x03 );
-   numSeq5                       = (byte)( ( data2 >> SCORE_PLAYER_HAND ) & 0x01 );
-   numFlush4                     = (byte)( ( data2 >> SCORE_TOTAL ) & 0x01 );
-   numFlush5                     = (byte)( ( data2 >> SCORE_LAST_CARD ) & 0x01 );
-   numJackMatch                  = (byte)( ( data2 >> SCORE_31 ) & 0x01 );
+   numSeq3                       = (byte)( ( data2 >> 20 ) & 0x07 );
+   numSeq4                       = (byte)( ( data2 >> 18 ) & 0x03 );
+   numSeq5                       = (byte)( ( data2 >> 17 ) & 0x01 );
+   numFlush4                     = (byte)( ( data2 >> 16 ) & 0x01 );
+   numFlush5                     = (byte)( ( data2 >> 15 ) & 0x01 );
+   numJackMatch                  = (byte)( ( data2 >> 14 ) & 0x01 );
    cribbageScore                 = ( data2 >> 7 ) & 0x007f;
    cribbageDealerScore           = data2 & 0x007f;
 
@@ -1347,8 +1340,7 @@ private int cribbageAddHandScore(byte[] cardIndexes,
    num15             = 0;
    if ( compute == true ) {
       // Each mask (1-15 for four cards, 1-31 for five) selects a subset, and a subset summing to
-      // 15 (SCORE_LAST_CARD as a number) adds a fifteen. Example: 5, 5, 5, 10, J has seven
-      // fifteens, 14 points.
+      // 15 adds a fifteen. Example: 5, 5, 5, 10, J has seven fifteens, 14 points.
       for ( i = 1; i < 16; i++ ) {
          counter        = 0;
          for ( j = 0; j < 4; j++ ) {
@@ -1363,12 +1355,12 @@ private int cribbageAddHandScore(byte[] cardIndexes,
                }
                else
                   rank  = theCards.cardsIndexToRank(cribbageGetTopStock());
-               if ( rank >= SCORE_FLUSH_5 && rank <= SCORE_JACK_STARTER_SUIT )
-                  rank  = SCORE_FLUSH_4;
+               if ( rank >= 11 && rank <= 13 )
+                  rank  = 10;
                counter += rank;
             }
          }
-         if ( counter == SCORE_LAST_CARD )
+         if ( counter == 15 )
             num15++;
       }
    }
@@ -1387,12 +1379,12 @@ private int cribbageAddHandScore(byte[] cardIndexes,
                }
                else
                   rank  = theCards.cardsIndexToRank(cribbageGetTopStock());
-               if ( rank >= SCORE_FLUSH_5 && rank <= SCORE_JACK_STARTER_SUIT )
-                  rank  = SCORE_FLUSH_4;
+               if ( rank >= 11 && rank <= 13 )
+                  rank  = 10;
                counter += rank;
             }
          }
-         if ( counter == SCORE_LAST_CARD )
+         if ( counter == 15 )
             num15++;
       }
    }
@@ -1489,7 +1481,7 @@ private int cribbageAddHandScore(byte[] cardIndexes,
          card        = theCards.cardsIndexToRank(cribbageGetTopDealer(i));
          counter     = theCards.cardsIndexToSuit(cribbageGetTopDealer(i));
       }
-      if ( card == SCORE_FLUSH_5 && counter == suit )
+      if ( card == 11 && counter == suit )
          numJackMatch++;
    }
       
@@ -1530,8 +1522,8 @@ private bool cribbageCanPlayCard(bool player) {
          card  = cribbageGetTopDealer(index);
       if ( card != 127 ) {
          val   = theCards.cardsIndexToRank(card);
-         if ( val >= SCORE_FLUSH_5 && val <= SCORE_JACK_STARTER_SUIT )
-            val = SCORE_FLUSH_4;
+         if ( val >= 11 && val <= 13 )
+            val = 10;
          if ( (wasteVal + val) <= 31 )
             return true;
       }
@@ -1685,14 +1677,14 @@ private int cribbageScoreCard(byte cardIndex) {
    }
    if ( x != -1 ) {
       int myVal      = theCards.cardsIndexToRank(cardIndex);
-      if ( myVal >= SCORE_FLUSH_5 && myVal <= SCORE_JACK_STARTER_SUIT )
-         myVal       = SCORE_FLUSH_4;
+      if ( myVal >= 11 && myVal <= 13 )
+         myVal       = 10;
       // In evaluate mode the candidate is not on the waste yet, so its value is added to the
       // count. In apply mode the count already includes it.
-      if ( cribbageGetWasteScore() + myVal == SCORE_LAST_CARD )
+      if ( cribbageGetWasteScore() + myVal == 15 )
          x           = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, x);   // yes, this is a 15
    }
-   else if ( cribbageGetWasteScore() == SCORE_LAST_CARD )
+   else if ( cribbageGetWasteScore() == 15 )
       x              = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, x);   // yes, this is a 15
    // Only equal ranks consecutive from the newest card score: four, three or two in a row, largest
    // first.
@@ -1737,7 +1729,7 @@ private int cribbageScoreCard(byte cardIndex) {
    if ( x == -1 && cribbageGetWasteScore() == 31 )
       cribbageAddScore(SCORE_31, cribbagePlayersTurn, true);
    else if ( x != -1 && numCards > 0 &&
-             cribbageGetWasteScore() + ( ranks[0] >= SCORE_FLUSH_5 ? SCORE_FLUSH_4 : ranks[0] ) == 31 )
+             cribbageGetWasteScore() + ( ranks[0] >= 11 ? 10 : ranks[0] ) == 31 )
       x              = cribbageAddScore2(SCORE_31, cribbagePlayersTurn, true, x);
    // Evaluate mode returns the summed points; apply mode returns 0.
    if ( x != -1 )
@@ -1779,8 +1771,8 @@ private void cribbageHaveDealerPlayCard() {
          cardIndex       = cribbageGetTopDealer(i);
       if ( cardIndex != 127 ) {
          rank  = theCards.cardsIndexToRank(cardIndex);
-         if ( rank >= SCORE_FLUSH_5 && rank <= SCORE_JACK_STARTER_SUIT )
-            rank = SCORE_FLUSH_4;
+         if ( rank >= 11 && rank <= 13 )
+            rank = 10;
          if ( wasteScore + rank > 31 )
             cardIndex    = 127;
       }
@@ -1972,7 +1964,7 @@ private void cribbageBeginPlay() {
       cardIndex               = cribbageGetTopStock();
       theCards.cardsSetCardFaceDir(true, cardIndex, 1);
       cardIndex               = theCards.cardsIndexToRank(cardIndex);
-      if ( cardIndex == SCORE_FLUSH_5 )
+      if ( cardIndex == 11 )
          cribbageAddScore(SCORE_JACK_START, cribbagePlayersDeal, true);
       if ( cribbagePlayersTurn == true )
         cribbageMakeUndo();
@@ -2213,7 +2205,7 @@ private void cribbageClick(int theTime, int x, int y, byte modifier) {
          card           = cribbageGetTopStock();
          theCards.cardsSetCardFaceDir(true, card, 1);
          card           = theCards.cardsIndexToRank(card);
-         if ( card == SCORE_FLUSH_5 )
+         if ( card == 11 )
             cribbageAddScore(SCORE_JACK_START, cribbagePlayersDeal, true);
          if ( cribbagePlayersTurn == true )
             cribbageMakeUndo();
@@ -2233,8 +2225,8 @@ private void cribbageClick(int theTime, int x, int y, byte modifier) {
    if ( suppress == false && loc1 < 60 && loc1 != 127 ) {
       byte wasteVal  = cribbageGetWasteScore();
       byte myVal     = theCards.cardsIndexToRank(card2);
-      if ( myVal >= SCORE_FLUSH_5 && myVal <= SCORE_JACK_STARTER_SUIT )
-         myVal = SCORE_FLUSH_4;
+      if ( myVal >= 11 && myVal <= 13 )
+         myVal = 10;
       // The alert text goes back to the caller once through command.text in case 8.
       if ( wasteVal + myVal > 31 ) {
          cribbageAlertText = theStrings.getString(appStrings.APP_STR_CRIB_ALERT_31);
