@@ -1752,8 +1752,8 @@ private void cribbageHaveDealerPlayCard() {
    // Only a computer win is announced here; a player win is picked up by cribbageIsGameWon in the
    // tick.
    if ( cribbageScore >= 121 || cribbageDealerScore >= 121 ) {
-      if ( cribbageDealerScore >= 121 && cribbageScore < 121 && cribbageCurPic != 5 ) {
-         cribbageDrawPicMessage(5);
+      if ( cribbageDealerScore >= 121 && cribbageScore < 121 && cribbageCurPic != PIC_YOU_LOSE ) {
+         cribbageDrawPicMessage(PIC_YOU_LOSE);
          cribbageMakeUndo();
       }
       return;
@@ -2314,7 +2314,7 @@ private void cribbageDoAutoMove() {
    }
    else if ( cribbageScore >= 121 || cribbageDealerScore >= 121 ) {
       cribbageScore = cribbageDealerScore = 0;
-      cribbageCurPic = 0;
+      cribbageCurPic = PIC_NONE;
       cribbageEndTheGame = false;
       cribbagePlayersDeal = !cribbagePlayersDeal;
       cribbageDoShuffle(false);
@@ -2492,7 +2492,7 @@ public void cribbageMain(gameProc command, int theTime) {
          cribbageInitGame();
          // A nonzero variation starts both sides at 60.
          if ( command.variation != 0 )
-            cribbageScore = cribbageDealerScore = 15 * 4;
+            cribbageScore = cribbageDealerScore = 60;
          break;
       }
       case 2                                 : {
