@@ -726,7 +726,7 @@ private void cribbageDrawScore(bool playerScore, bool update) {
    
    top = playerScore == true ? 1 : 0;
    if ( cribbageMyStrScore[top] == null )
-      cribbageMyStrScore[top]   = new myString(theRender.renderGL, newString, scoreSize, (float[])null, false);
+      cribbageMyStrScore[top]   = new myString(theRender.renderGL, newString, scoreSize, null, false);
    else {
       cribbageMyStrScore[top].setString(newString);
       cribbageMyStrScore[top].setFontSize(scoreSize);
@@ -799,7 +799,7 @@ private void cribbageDrawScore(bool playerScore, bool update) {
          score          = cribbageLastScoreDealer1;
       newString         = cribbageGetString(score);
       if ( cribbageMyStrSubScore == null )
-         cribbageMyStrSubScore = new myString(theRender.renderGL, newString, fontSize, (float[])null, easternStyle);
+         cribbageMyStrSubScore = new myString(theRender.renderGL, newString, fontSize, null, easternStyle);
       else {
          cribbageMyStrSubScore.setString(newString);
          cribbageMyStrSubScore.setFontSize(fontSize);
@@ -819,7 +819,7 @@ private void cribbageDrawScore(bool playerScore, bool update) {
             score       = cribbageLastScoreDealer2;
          newString       = cribbageGetString(score);
          if ( cribbageMyStrSubScore == null )
-            cribbageMyStrSubScore = new myString(theRender.renderGL, newString, fontSize, (float[])null, easternStyle);
+            cribbageMyStrSubScore = new myString(theRender.renderGL, newString, fontSize, null, easternStyle);
          else {
             cribbageMyStrSubScore.setString(newString);
             cribbageMyStrSubScore.setFontSize(fontSize);
@@ -861,18 +861,15 @@ private void cribbageDrawWasteScore(bool update) {
    }
 
    string newstring;
-   int temp;
    byte value;
    value             = cribbageGetWasteScore();
-   temp              = value;
    if ( value != 0 ) {
       newstring      = theStrings.getString(appStrings.APP_STR_CRIB_TOTAL);
       newstring     += " ";
-      newstring     += temp;
-      int refX, refY;
-      refX           = cribbageWasteX;
+      newstring     += value;
+      int refY;
       refY           = cribbageWasteY;
-      int px         = refX;
+      int px         = cribbageWasteX;
       // Narrow screens nudge the text left: 24 at widths up to 320, 16 up to 400 and 8 up to 480.
       if ( cribbage2DBounds[3] - cribbage2DBounds[1] <= 320 )
          px         -= 24;
@@ -882,7 +879,7 @@ private void cribbageDrawWasteScore(bool update) {
          px         -= 8;
       
       if ( cribbageMyStrWaste == null )
-         cribbageMyStrWaste = new myString(theRender.renderGL, newstring, fontSize, (float[])null, easternStyle);
+         cribbageMyStrWaste = new myString(theRender.renderGL, newstring, fontSize, null, easternStyle);
       else {
          cribbageMyStrWaste.setString(newstring);
          cribbageMyStrWaste.setFontSize(fontSize);
@@ -960,7 +957,7 @@ private void cribbageDrawPicMessage(int index) {
       left                = ( cribbage2DBounds[2] + cribbage2DBounds[0] ) / 2 + fontSize / 4;
    newString              = cribbageGetString(cribbageCurPic - 1 + STR_PIC_FIRST);
    if ( cribbageMyStrPicMsg == null )
-      cribbageMyStrPicMsg   = new myString(theRender.renderGL, newString, fontSize, (float[])null, false);
+      cribbageMyStrPicMsg   = new myString(theRender.renderGL, newString, fontSize, null, false);
    else {
       cribbageMyStrPicMsg.setString(newString);
       cribbageMyStrPicMsg.setFontSize(fontSize);
@@ -1142,7 +1139,7 @@ private void cribbageMakeUndo() {
 private void cribbageDoUndo(int data1, int data2) {
    int     i;
    int[]   loc       = new int[2];
-   cribbageCurPic                = (byte)( ( data1 >> 28 ) & 0x07 );
+   cribbageCurPic                = ( data1 >> 28 ) & 0x07;
    cribbageCardIndex             = (byte)( ( data1 >> 24 ) & 0x0f );
    cribbageScoreBreakdownOn      = (byte)( ( data1 >> 22 ) & 0x03 );
    if ( ( data1 & 0x00200000 ) != 0 )
@@ -1158,16 +1155,16 @@ private void cribbageDoUndo(int data1, int data2) {
    cribbageLastScoreDealer1      = ( ( data1 >> 5 ) & 0x1f ) - 2;
    cribbageLastScoreDealer2      = ( data1 & 0x1f ) - 2;
    
-   num15                         = (byte)( ( data2 >> 27 ) & 0x0f );
-   num2Kind                      = (byte)( ( data2 >> 25 ) & 0x03 );
-   num3Kind                      = (byte)( ( data2 >> 24 ) & 0x01 );
-   num4Kind                      = (byte)( ( data2 >> 23 ) & 0x01 );
-   numSeq3                       = (byte)( ( data2 >> 20 ) & 0x07 );
-   numSeq4                       = (byte)( ( data2 >> 18 ) & 0x03 );
-   numSeq5                       = (byte)( ( data2 >> 17 ) & 0x01 );
-   numFlush4                     = (byte)( ( data2 >> 16 ) & 0x01 );
-   numFlush5                     = (byte)( ( data2 >> 15 ) & 0x01 );
-   numJackMatch                  = (byte)( ( data2 >> 14 ) & 0x01 );
+   num15                         = ( data2 >> 27 ) & 0x0f;
+   num2Kind                      = ( data2 >> 25 ) & 0x03;
+   num3Kind                      = ( data2 >> 24 ) & 0x01;
+   num4Kind                      = ( data2 >> 23 ) & 0x01;
+   numSeq3                       = ( data2 >> 20 ) & 0x07;
+   numSeq4                       = ( data2 >> 18 ) & 0x03;
+   numSeq5                       = ( data2 >> 17 ) & 0x01;
+   numFlush4                     = ( data2 >> 16 ) & 0x01;
+   numFlush5                     = ( data2 >> 15 ) & 0x01;
+   numJackMatch                  = ( data2 >> 14 ) & 0x01;
    cribbageScore                 = ( data2 >> 7 ) & 0x007f;
    cribbageDealerScore           = data2 & 0x007f;
 
@@ -1638,13 +1635,11 @@ private void cribbageFinishHand(bool justPlayedLastCard) {
 /// asks what that card would score if played now and returns the points, leaving scores untouched.
 /// </summary>
 private int cribbageScoreCard(byte cardIndex) {
-   int    score;
    byte[] ranks      = new byte[8];
    byte[] suits      = new byte[8];
    int i, j, k, x;
-   score          = 0;
    if ( cardIndex != 127 )
-      x           = score;
+      x           = 0;
    else
       x           = -1;
    // In apply mode the side's labels reset first (-1 maps to 0 points), so this card's scores fill
@@ -1734,7 +1729,7 @@ private int cribbageScoreCard(byte cardIndex) {
    // Evaluate mode returns the summed points; apply mode returns 0.
    if ( x != -1 )
       return x;
-   return score;
+   return 0;
 }
 
 /// <summary>
@@ -1920,15 +1915,13 @@ private void cribbageBeginPlay() {
       bestCut2       = cribbageGetTopDealer(bestCut2);
    }
    cribbageGetCribPos(loc);
-   int loc1          = loc[0];
-   int loc2          = loc[1];
    if ( theCards.cardsGetCardFaceDir(bestCut) == true || theCards.cardsGetCardFaceDir(bestCut2) == true ) {
-      theCards.cardsSetCardPosition(0, loc1, loc2, bestCut, 6);
-      theCards.cardsSetCardPosition(0, loc1, loc2, bestCut2, 6);
+      theCards.cardsSetCardPosition(0, loc[0], loc[1], bestCut, 6);
+      theCards.cardsSetCardPosition(0, loc[0], loc[1], bestCut2, 6);
    }
    else {
-      theCards.cardsSetCardPosition(0, loc1, loc2, bestCut, 2);
-      theCards.cardsSetCardPosition(0, loc1, loc2, bestCut2, 2);
+      theCards.cardsSetCardPosition(0, loc[0], loc[1], bestCut, 2);
+      theCards.cardsSetCardPosition(0, loc[0], loc[1], bestCut2, 2);
    }
    // Compacts the four kept cards into columns 0-3. When column i is empty, every later card moves
    // one left and i is checked again. Pegging code only looks at columns 0-3.

@@ -35,7 +35,7 @@ public myString(Graphics gl, string text, int fontSize, float[] rgba, bool bold)
 /// wrapped, so the sizes answered are the text's own.
 /// </summary>
 public myString(Graphics gl, string text, int width, int height, int fontSize, bool bold)
-   : this(gl, text, fontSize, (float[])null, bold) {
+   : this(gl, text, fontSize, null, bold) {
 }
 
 public void setString(string text) {
