@@ -711,25 +711,24 @@ private void cribbageDrawScore(bool playerScore, bool update) {
       score                   = cribbageDealerScore;
    newString                 += score;
    
-   int px, top, left;
-   // px is the vertical coordinate and left the horizontal one: the player's score goes near the
-   // bottom and the computer's near the top.
+   int py, slot, left;
+   // The player's score goes near the bottom and the computer's near the top.
    if ( playerScore == true ) {
       left                    = cribbage2DBounds[1] + margin;
-      px                      = cribbage2DBounds[2] - scoreSize * 8 / 10 - margin;
+      py                      = cribbage2DBounds[2] - scoreSize * 8 / 10 - margin;
    }
    else {
       left                    = cribbage2DBounds[1] + margin;
-      px                      = cribbage2DBounds[0] + margin;
+      py                      = cribbage2DBounds[0] + margin;
    }
-   px                        += scoreSize * 2 / 3;
+   py                        += scoreSize * 2 / 3;
    
-   top = playerScore == true ? 1 : 0;
-   if ( cribbageMyStrScore[top] == null )
-      cribbageMyStrScore[top]   = new myString(theRender.renderGL, newString, scoreSize, null, false);
+   slot = playerScore == true ? 1 : 0;
+   if ( cribbageMyStrScore[slot] == null )
+      cribbageMyStrScore[slot]  = new myString(theRender.renderGL, newString, scoreSize, null, false);
    else {
-      cribbageMyStrScore[top].setString(newString);
-      cribbageMyStrScore[top].setFontSize(scoreSize);
+      cribbageMyStrScore[slot].setString(newString);
+      cribbageMyStrScore[slot].setFontSize(scoreSize);
    }
    newString               = null;
    
@@ -737,16 +736,16 @@ private void cribbageDrawScore(bool playerScore, bool update) {
    // units vertically.
    int[] pegArray          = new int[6];
    left                     -= scoreSize / 6;
-   px                       -= scoreSize / 3;
+   py                       -= scoreSize / 3;
    int halfWidth             = scoreSize / 2;
    pegArray[0]               = left - halfWidth;
-   pegArray[1]               = px   - halfWidth;
+   pegArray[1]               = py   - halfWidth;
    pegArray[2]               = left;
-   pegArray[3]               = px;
+   pegArray[3]               = py;
    pegArray[4]               = left - halfWidth;
-   pegArray[5]               = px   + halfWidth;
+   pegArray[5]               = py   + halfWidth;
    left                     += 2;
-   px                       += scoreSize / 3;
+   py                       += scoreSize / 3;
    if ( playerScore == true )
       theRender.renderDrawPolyArray(pegArray,
                                     3,
@@ -758,8 +757,8 @@ private void cribbageDrawScore(bool playerScore, bool update) {
                                     cribbageColorPegB,
                                     0);
    
-   cribbageMyStrScore[top].draw(left + 1, px + 1, 0, cribbageColorShadow);
-   cribbageMyStrScore[top].draw(left,     px,     0, cribbageColorGreen);
+   cribbageMyStrScore[slot].draw(left + 1, py + 1, 0, cribbageColorShadow);
+   cribbageMyStrScore[slot].draw(left,     py,     0, cribbageColorGreen);
    int numPoints;
    // numPoints is how many label slots hold a type, from 0 to 2.
    if ( ( playerScore == true  && cribbageLastScorePlayer1  >= 0 ) ||
@@ -776,22 +775,22 @@ private void cribbageDrawScore(bool playerScore, bool update) {
    // they follow the score text.
    if ( cribbage2DBounds[3] - cribbage2DBounds[1] <= 400 ) {
       if ( playerScore == true )
-         px                -= scoreSize * 12 / 10;
+         py                -= scoreSize * 12 / 10;
       else
-         px                += scoreSize * 12 / 10;
+         py                += scoreSize * 12 / 10;
       left                 = cribbage2DBounds[1] + margin + scoreSize * 5;
    }
    else
-      left                 += (int)(cribbageMyStrScore[top].getWidth(false) + scoreSize * 12 / 10);
+      left                 += (int)(cribbageMyStrScore[slot].getWidth(false) + scoreSize * 12 / 10);
    
    // easternStyle is always true here, so a second label stacks under the first.
    if ( easternStyle == true && numPoints == 2 ) {
-      px                   = px - scoreSize * 6 / 8 + fontSize * 3 / 8;
+      py                   = py - scoreSize * 6 / 8 + fontSize * 3 / 8;
       if ( fontSize <= 14 && playerScore == false )
-         px               += 2;
+         py               += 2;
    }
    else
-      px                   = px - scoreSize / 4 + fontSize / 4;
+      py                   = py - scoreSize / 4 + fontSize / 4;
    if ( numPoints != 0 ) {
       if ( playerScore )
          score          = cribbageLastScorePlayer1;
@@ -805,12 +804,12 @@ private void cribbageDrawScore(bool playerScore, bool update) {
          cribbageMyStrSubScore.setFontSize(fontSize);
       }
 
-      cribbageMyStrSubScore.draw(left + 1, px + 1, 0, cribbageColorShadow);
-      cribbageMyStrSubScore.draw(left,     px,     0, cribbageColorAmber);
+      cribbageMyStrSubScore.draw(left + 1, py + 1, 0, cribbageColorShadow);
+      cribbageMyStrSubScore.draw(left,     py,     0, cribbageColorAmber);
       
       if ( numPoints > 1 ) {
          if ( easternStyle == true )
-            px          += fontSize * 11 / 10;
+            py          += fontSize * 11 / 10;
          else
             left        += (int)cribbageMyStrSubScore.getWidth(false) + fontSize * 12 / 10;
          if ( playerScore )
@@ -824,8 +823,8 @@ private void cribbageDrawScore(bool playerScore, bool update) {
             cribbageMyStrSubScore.setString(newString);
             cribbageMyStrSubScore.setFontSize(fontSize);
          }
-         cribbageMyStrSubScore.draw(left + 1, px + 1, 0, cribbageColorShadow);
-         cribbageMyStrSubScore.draw(left,     px,     0, cribbageColorAmber);
+         cribbageMyStrSubScore.draw(left + 1, py + 1, 0, cribbageColorShadow);
+         cribbageMyStrSubScore.draw(left,     py,     0, cribbageColorAmber);
       }
    }
 }
@@ -942,19 +941,18 @@ private void cribbageDrawPicMessage(int index) {
    else
       fontSize          = 32;
    
-   // Despite the names, top is the horizontal value passed first and left the vertical one. The
-   // dealer's go message sits a quarter of the way down, the player's three quarters down and
+   // The dealer's go message sits a quarter of the way down, the player's three quarters down and
    // others in the middle.
-   int top;
-   top                    = cribbage2DBounds[1] + fontSize;
+   int px;
+   px                     = cribbage2DBounds[1] + fontSize;
    
-   int left;
+   int py;
    if ( arrayIndex == PIC_DEALER_SAYS_GO )
-      left                = ( cribbage2DBounds[2] - cribbage2DBounds[0] ) / 4 + cribbage2DBounds[0] + fontSize / 4;
+      py                  = ( cribbage2DBounds[2] - cribbage2DBounds[0] ) / 4 + cribbage2DBounds[0] + fontSize / 4;
    else if ( arrayIndex == PIC_PLAYER_SAYS_GO )
-      left                = ( cribbage2DBounds[2] - cribbage2DBounds[0] ) * 3 / 4 + cribbage2DBounds[0] + fontSize / 2;
+      py                  = ( cribbage2DBounds[2] - cribbage2DBounds[0] ) * 3 / 4 + cribbage2DBounds[0] + fontSize / 2;
    else
-      left                = ( cribbage2DBounds[2] + cribbage2DBounds[0] ) / 2 + fontSize / 4;
+      py                  = ( cribbage2DBounds[2] + cribbage2DBounds[0] ) / 2 + fontSize / 4;
    newString              = cribbageGetString(cribbageCurPic - 1 + STR_PIC_FIRST);
    if ( cribbageMyStrPicMsg == null )
       cribbageMyStrPicMsg   = new myString(theRender.renderGL, newString, fontSize, null, false);
@@ -963,18 +961,18 @@ private void cribbageDrawPicMessage(int index) {
       cribbageMyStrPicMsg.setFontSize(fontSize);
    }
    
-   cribbageMyStrPicMsg.draw(top + 1, left + 1, 0, cribbageColorFrame);
-   cribbageMyStrPicMsg.draw(top    , left + 1, 0, cribbageColorFrame);
-   cribbageMyStrPicMsg.draw(top - 1, left + 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px + 1, py + 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px    , py + 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px - 1, py + 1, 0, cribbageColorFrame);
                          
-   cribbageMyStrPicMsg.draw(top - 1, left    , 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px - 1, py    , 0, cribbageColorFrame);
                          
-   cribbageMyStrPicMsg.draw(top - 1, left - 1, 0, cribbageColorFrame);
-   cribbageMyStrPicMsg.draw(top    , left - 1, 0, cribbageColorFrame);
-   cribbageMyStrPicMsg.draw(top + 1, left - 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px - 1, py - 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px    , py - 1, 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px + 1, py - 1, 0, cribbageColorFrame);
    
-   cribbageMyStrPicMsg.draw(top + 1, left    , 0, cribbageColorFrame);
-   cribbageMyStrPicMsg.draw(top    , left    , 0, cribbageColorWhite);
+   cribbageMyStrPicMsg.draw(px + 1, py    , 0, cribbageColorFrame);
+   cribbageMyStrPicMsg.draw(px    , py    , 0, cribbageColorWhite);
 }
 
 /// <summary>
@@ -1284,7 +1282,7 @@ private int cribbageAddHandScore(byte[] cardIndexes,
                                  bool player,
                                  int count) {
    int      i, j;
-   byte[]   theCards10  = new byte[14];
+   byte[]   rankCounts  = new byte[14];
    byte[]   suits       = new byte[4];
    byte     rank, suit, card;
    int      counter;
@@ -1308,7 +1306,7 @@ private int cribbageAddHandScore(byte[] cardIndexes,
       }
    }
    for ( i = 0; i < 14; i++ )
-      theCards10[i]  = 0;
+      rankCounts[i]  = 0;
    for ( i = 0; i < 4; i++ )
       suits[i]       = 0;
    for ( i = 0; i < 4; i++ ) {
@@ -1324,13 +1322,13 @@ private int cribbageAddHandScore(byte[] cardIndexes,
          rank        = theCards.cardsIndexToRank(cribbageGetTopDealer(i));
          suit        = theCards.cardsIndexToSuit(cribbageGetTopDealer(i));
       }
-      theCards10[rank]++;
+      rankCounts[rank]++;
       suits[suit]++;
    }
    if ( compute == false ) {
       rank           = theCards.cardsIndexToRank(cribbageGetTopStock());
       suit           = theCards.cardsIndexToSuit(cribbageGetTopStock());
-      theCards10[rank]++;
+      rankCounts[rank]++;
       suits[suit]++;
    }
    
@@ -1390,55 +1388,55 @@ private int cribbageAddHandScore(byte[] cardIndexes,
    // a kind (12). Example: three 5s add 6, so 5, 5, 5, 10, J totals 20.
    num2Kind          = 0;
    for ( i = 1; i < 14; i++ ) {
-      if ( theCards10[i] == 2 )
+      if ( rankCounts[i] == 2 )
          num2Kind++;
    }
    
    num3Kind          = 0;
    for ( i = 1; i < 14; i++ ) {
-      if ( theCards10[i] == 3 )
+      if ( rankCounts[i] == 3 )
          num3Kind++;
    }
    
    num4Kind          = 0;
    for ( i = 1; i < 14; i++ ) {
-      if ( theCards10[i] == 4 )
+      if ( rankCounts[i] == 4 )
          num4Kind++;
    }
    
    // A run counts only at its full length: the rank below must be empty and the rank above must be
-   // empty too. The i == 1 and i == 11 tests short-circuit before indexing, so theCards10[0] and
+   // empty too. The i == 1 and i == 11 tests short-circuit before indexing, so rankCounts[0] and
    // [14] are never read. Duplicates multiply: 3, 3, 4, 5 gives numSeq3 2, which is 6 points.
    numSeq3           = 0;
    for ( i = 1; i < 12; i++ ) {
-      if ( theCards10[i] != 0 && theCards10[(i + 1)] != 0 && theCards10[(i + 2)] != 0 ) {
-         if ( i == 1 || theCards10[(i - 1)] == 0 ) {
-            if ( i == 11 || theCards10[(i + 3)] == 0 )
-               numSeq3  += theCards10[i] * theCards10[(i + 1)] * theCards10[(i + 2)];
+      if ( rankCounts[i] != 0 && rankCounts[(i + 1)] != 0 && rankCounts[(i + 2)] != 0 ) {
+         if ( i == 1 || rankCounts[(i - 1)] == 0 ) {
+            if ( i == 11 || rankCounts[(i + 3)] == 0 )
+               numSeq3  += rankCounts[i] * rankCounts[(i + 1)] * rankCounts[(i + 2)];
          }
       }
    }
    
    numSeq4           = 0;
    for ( i = 1; i < 11; i++ ) {
-      if ( theCards10[i] != 0 && theCards10[(i + 1)] != 0 &&
-           theCards10[(i + 2)] != 0 && theCards10[(i + 3)] != 0 ) {
-         if ( i == 1 || theCards10[(i - 1)] == 0 ) {
-            if ( i == 10 || theCards10[(i + 4)] == 0 )
-               numSeq4  += theCards10[i] * theCards10[(i + 1)] *
-                           theCards10[(i + 2)] * theCards10[(i + 3)];
+      if ( rankCounts[i] != 0 && rankCounts[(i + 1)] != 0 &&
+           rankCounts[(i + 2)] != 0 && rankCounts[(i + 3)] != 0 ) {
+         if ( i == 1 || rankCounts[(i - 1)] == 0 ) {
+            if ( i == 10 || rankCounts[(i + 4)] == 0 )
+               numSeq4  += rankCounts[i] * rankCounts[(i + 1)] *
+                           rankCounts[(i + 2)] * rankCounts[(i + 3)];
          }
       }
    }
 
    numSeq5           = 0;
    for ( i = 1; i < 10; i++ ) {
-      if ( theCards10[i] != 0 && theCards10[(i + 1)] != 0 &&
-           theCards10[(i + 2)] != 0 && theCards10[(i + 3)] != 0 && theCards10[(i + 4)] != 0 ) {
-         if ( i == 1 || theCards10[(i - 1)] == 0 ) {
-            if ( i == 9 || theCards10[(i + 5)] == 0 )
-               numSeq5  += theCards10[i] * theCards10[(i + 1)] *
-                           theCards10[(i + 2)] * theCards10[(i + 3)] * theCards10[(i + 4)];
+      if ( rankCounts[i] != 0 && rankCounts[(i + 1)] != 0 &&
+           rankCounts[(i + 2)] != 0 && rankCounts[(i + 3)] != 0 && rankCounts[(i + 4)] != 0 ) {
+         if ( i == 1 || rankCounts[(i - 1)] == 0 ) {
+            if ( i == 9 || rankCounts[(i + 5)] == 0 )
+               numSeq5  += rankCounts[i] * rankCounts[(i + 1)] *
+                           rankCounts[(i + 2)] * rankCounts[(i + 3)] * rankCounts[(i + 4)];
          }
       }
    }
@@ -1637,20 +1635,20 @@ private void cribbageFinishHand(bool justPlayedLastCard) {
 private int cribbageScoreCard(byte cardIndex) {
    byte[] ranks      = new byte[8];
    byte[] suits      = new byte[8];
-   int i, j, k, x;
+   int i, j, k, calc;
    if ( cardIndex != 127 )
-      x           = 0;
+      calc        = 0;
    else
-      x           = -1;
+      calc        = -1;
    // In apply mode the side's labels reset first (-1 maps to 0 points), so this card's scores fill
    // label slots one and two.
-   if ( x == -1 )
+   if ( calc == -1 )
       cribbageDrawWasteScore(true);
-   if ( x == -1 )
+   if ( calc == -1 )
       cribbageAddScore(-1, cribbagePlayersTurn, true);
    byte card;
    byte numCards     = 0;
-   if ( x != -1 )
+   if ( calc != -1 )
       card           = cardIndex;
    else
       card           = cribbageGetTopWaste();
@@ -1670,29 +1668,29 @@ private int cribbageScoreCard(byte cardIndex) {
          card        = 127;
       numCards++;
    }
-   if ( x != -1 ) {
+   if ( calc != -1 ) {
       int myVal      = theCards.cardsIndexToRank(cardIndex);
       if ( myVal >= 11 && myVal <= 13 )
          myVal       = 10;
       // In evaluate mode the candidate is not on the waste yet, so its value is added to the
       // count. In apply mode the count already includes it.
       if ( cribbageGetWasteScore() + myVal == 15 )
-         x           = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, x);   // yes, this is a 15
+         calc        = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, calc);   // yes, this is a 15
    }
    else if ( cribbageGetWasteScore() == 15 )
-      x              = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, x);   // yes, this is a 15
+      calc           = cribbageAddScore2(SCORE_15, cribbagePlayersTurn, true, calc);   // yes, this is a 15
    // Only equal ranks consecutive from the newest card score: four, three or two in a row, largest
    // first.
    if ( numCards >= 4 &&
         ranks[0] == ranks[1] && ranks[0] == ranks[2] &&
         ranks[0] == ranks[3] )
-      x              = cribbageAddScore2(SCORE_4_OF_A_KIND, cribbagePlayersTurn, true, x);
+      calc           = cribbageAddScore2(SCORE_4_OF_A_KIND, cribbagePlayersTurn, true, calc);
    else if ( numCards >= 3 &&
              ranks[0] == ranks[1] && ranks[0] == ranks[2] )
-      x              = cribbageAddScore2(SCORE_3_OF_A_KIND, cribbagePlayersTurn, true, x);
+      calc           = cribbageAddScore2(SCORE_3_OF_A_KIND, cribbagePlayersTurn, true, calc);
    else if ( numCards >= 2 &&
              ranks[0] == ranks[1] )
-      x              = cribbageAddScore2(SCORE_2_OF_A_KIND, cribbagePlayersTurn, true, x);
+      calc           = cribbageAddScore2(SCORE_2_OF_A_KIND, cribbagePlayersTurn, true, calc);
    // Tries the longest window of newest cards first. A window of i+1 cards is a run when all ranks
    // differ and high minus low equals i, in any order. Example: 4, 6, 5 played gives ranks 5, 6,
    // 4, a span of 2, so a run of three. Setting i to 0 stops at the first hit, and
@@ -1714,21 +1712,21 @@ private int cribbageScoreCard(byte cardIndex) {
                high = ranks[j];
          }
          if ( success == true && high - lo == i ) {
-            x       = cribbageAddScore2(SCORE_SEQUENCE_3 + ( i - 2 ), cribbagePlayersTurn, true, x);
+            calc    = cribbageAddScore2(SCORE_SEQUENCE_3 + ( i - 2 ), cribbagePlayersTurn, true, calc);
             i       = 0;
          }
       }
    }
    // In evaluate mode the candidate's value is added, with ranks 11 and up counting 10, before
    // testing for 31.
-   if ( x == -1 && cribbageGetWasteScore() == 31 )
+   if ( calc == -1 && cribbageGetWasteScore() == 31 )
       cribbageAddScore(SCORE_31, cribbagePlayersTurn, true);
-   else if ( x != -1 && numCards > 0 &&
+   else if ( calc != -1 && numCards > 0 &&
              cribbageGetWasteScore() + ( ranks[0] >= 11 ? 10 : ranks[0] ) == 31 )
-      x              = cribbageAddScore2(SCORE_31, cribbagePlayersTurn, true, x);
+      calc           = cribbageAddScore2(SCORE_31, cribbagePlayersTurn, true, calc);
    // Evaluate mode returns the summed points; apply mode returns 0.
-   if ( x != -1 )
-      return x;
+   if ( calc != -1 )
+      return calc;
    return 0;
 }
 
@@ -1803,15 +1801,15 @@ private void cribbageHaveDealerPlayCard() {
    // card scores, it takes a random legal one.
    cardIndex      = possibles[0];
    if ( numPossibles > 1 ) {
-      int top   = -1, bot;
+      int bestScore = -1, score;
       for ( i = 0; i < numPossibles; i++ ) {
-         bot      = cribbageScoreCard(possibles[i]);
-         if ( bot > top ) {
+         score    = cribbageScoreCard(possibles[i]);
+         if ( score > bestScore ) {
             cardIndex      = possibles[i];
-            top            = bot;
+            bestScore      = score;
          }
       }
-      if ( top == 0 )
+      if ( bestScore == 0 )
          cardIndex = possibles[theCards.cardsRandom(0, numPossibles-1)];
    }
    byte wasteCard;
@@ -2093,26 +2091,26 @@ private byte cribbageLegalizeMove(byte[] cardArray,
 private void cribbageClick(int theTime, int x, int y, byte modifier) {
    int       loc1;
    byte      card, card1, card2;
-   bool      suppress, nothing;
+   bool      suppress, noDrag;
    if ( cribbageNewGame != 0 )
       return;
    if ( cribbageCurPic == PIC_YOU_WIN || cribbageCurPic == PIC_YOU_LOSE ) {
       cribbageEndTheGame           = true;
       return;
    }
-   // nothing blocks the drag at the end while a wait or countdown was running.
+   // noDrag blocks the drag at the end while a wait or countdown was running.
    if ( cribbageWaitTick != 0 )
-      nothing        = true;
+      noDrag         = true;
    else if ( cribbageFinishCountdown != 0 ) {
       if ( cribbageScore < 121 && cribbageDealerScore < 121 ) {
          // 9999 exceeds the 45-tick countdown, so the next tick returns the cards.
          cribbageFinishCountdown = 9999;
          return;
       }
-      nothing        = true;
+      noDrag         = true;
    }
    else
-      nothing        = false;
+      noDrag         = false;
    cribbageWaitTick              = 0;
    cribbageFinishCountdown             = 0;
    if ( cribbageScore >= 121 || cribbageDealerScore >= 121 ) {
@@ -2255,7 +2253,7 @@ private void cribbageClick(int theTime, int x, int y, byte modifier) {
       cribbageAutoDelayPlayer = cribbageAutoDelayDealer = theTime;
       return;
    }
-   if ( nothing )
+   if ( noDrag )
       return;
    if ( !cribbageCardCanMove(card2, null, cribbageCantDrop) )
       return;
