@@ -1233,7 +1233,7 @@ private void cribbageDoShuffle(bool startingNewGame) {
       
    cribbagePlayersTurn     = false;
    cribbageCardIndex       = 0;
-   // State 1 makes the next tick deal through cribbageReshuffle.
+   // State 1 makes the next tick run cribbageDeal.
    cribbageNewGame         = 1;
    cribbageGetCribPos(loc);
    theCards.cardsSetPlacePosition(loc[0], loc[1], 0, 101);
@@ -1244,7 +1244,7 @@ private void cribbageDoShuffle(bool startingNewGame) {
 /// Example with the player dealing: i 0 goes to the computer's column 0, i 1 to the player's column
 /// 0, and i 11 to the player's column 5.
 /// </summary>
-private void cribbageReshuffle() {
+private void cribbageDeal() {
    int            i;
    int[]          loc   = new int[2];
    
@@ -2576,7 +2576,7 @@ public void cribbageMain(gameProc command, int theTime) {
          else if ( cribbageNewGame == 9 )
             cribbageNewGame      = 0;
          else if ( cribbageNewGame == 1 )
-            cribbageReshuffle();
+            cribbageDeal();
          else if ( cribbageNewGame == 2 )
             cribbageBeginPlay();
          else if ( cribbageDoingAutoMove == true &&
